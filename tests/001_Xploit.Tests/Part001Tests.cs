@@ -1,0 +1,187 @@
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using StbImageSharp;
+using Xunit;
+
+namespace Xploit.Tests
+{
+    public partial class TestGame
+    {
+        private static partial XModel LoadModel(string asset) { return new XModel(asset); }
+    }
+
+    public class FrameTests
+    {
+        private readonly TestGame game = TestGame.Instance;
+
+        [Fact]
+        public void AGameThatInitializesInLoadContentDrawsTheModelsQueuedForEachFrame()
+        {
+            Assert.Equal(1, game.Frames);
+            foreach (Effect effect in game.Effects("twomesh"))
+                effect.CurrentTechnique = effect.Techniques["ShadowMap"];
+
+            XBase.BeginDraw();
+            XBase.EndDraw(TestGame.Elapsed(0));
+            Assert.All(game.Effects("twomesh"), effect => Assert.Equal("ShadowMap", effect.CurrentTechnique.Name));
+
+            XBase.BeginDraw();
+            game.Model.Draw();
+            XBase.EndDraw(TestGame.Elapsed(0));
+            Assert.All(game.Effects("twomesh"), effect => Assert.Equal("ShadowedScene", effect.CurrentTechnique.Name));
+        }
+    }
+
+    public class ModelTests
+    {
+        private readonly TestGame game = TestGame.Instance;
+
+        [Fact]
+        public void UpdateModelSetsEachMeshsBoneTimesWorldAndTheCameraOnItsOwnCloneOfTheSceneShader()
+        {
+            Model model = game.Content.Load<Model>("twomesh");
+            Matrix[] bones = new Matrix[model.Bones.Count];
+            model.CopyAbsoluteBoneTransformsTo(bones);
+            Matrix world = Matrix.CreateTranslation(new Vector3(3, 0, 0));
+
+            game.Model.UpdateModel(world);
+
+            foreach (ModelMesh mesh in model.Meshes)
+            {
+                EffectParameterCollection parameters = mesh.Effects.Single().Parameters;
+                Assert.Equal(bones[mesh.ParentBone.Index] * world, parameters["xWorld"].GetValueMatrix());
+                Assert.Equal(bones[mesh.ParentBone.Index] * world * parameters["xViewProjection"].GetValueMatrix(),
+                             parameters["xWorldViewProjection"].GetValueMatrix());
+                Assert.Same(game.Content.Load<Texture2D>("light"), parameters["xLightShapeTexture"].GetValueTexture2D());
+            }
+            Effect[] effects = game.Effects("twomesh").ToArray();
+            Assert.NotSame(effects[0], effects[1]);
+            Assert.NotSame(game.Content.Load<Effect>("XSceneShader"), effects[0]);
+            Assert.Same(game.Content.Load<Texture2D>("checker"), effects[0].Parameters["xTexture"].GetValueTexture2D());
+            Assert.Null(effects[1].Parameters["xTexture"].GetValueTexture2D());
+        }
+
+        [Fact]
+        public void UpdateCameraAndUpdateLightReachEveryModelMadeSoFar()
+        {
+            new XModel("box");
+            Vector3 eye = new Vector3(1, 7, 9), lamp = new Vector3(-4, 6, 2);
+            XCamera camera = new XCamera(game.GraphicsDevice);
+            camera.UpdateCamera(eye, Vector3.Zero);
+
+            XBase.UpdateCamera(eye, Vector3.Zero);
+            XBase.UpdateLight(lamp, Vector3.Zero, 3, 0.5f);
+
+            Assert.All(game.Effects("twomesh").Concat(game.Effects("box")), effect =>
+            {
+                Assert.Equal(camera.viewProjection, effect.Parameters["xViewProjection"].GetValueMatrix());
+                Assert.Equal(eye, effect.Parameters["xCameraPos"].GetValueVector3());
+                Assert.Equal(lamp, effect.Parameters["xLightPos"].GetValueVector3());
+                Assert.Equal(3, effect.Parameters["xLightPower"].GetValueSingle());
+                Assert.Equal(0.5f, effect.Parameters["xAmbient"].GetValueSingle());
+            });
+        }
+    }
+
+    public class ParticleTests
+    {
+        private readonly TestGame game = TestGame.Instance;
+        private static readonly Matrix NotDrawn = Matrix.CreateScale(0, 0, 0);
+
+        /// <summary>Draws the started particles, and tells where the last one drawn was, or NotDrawn.</summary>
+        private Matrix DrawParticles(double seconds)
+        {
+            EffectParameter world = game.Content.Load<Effect>("XParticleShader").Parameters["xWorld"];
+            world.SetValue(NotDrawn);
+            XParticle.DrawParticles(TestGame.Elapsed(seconds));
+            return world.GetValueMatrix();
+        }
+
+        [Fact]
+        public void AParticleIsDroppedOnceItsLifeIsReachedAndOneOfLifeMinus999StaysUntilStopped()
+        {
+            XParticle brief = new XParticle("spark", Matrix.Identity, Matrix.Identity, 1);
+            brief.StartEffect(new Vector3(1, 2, 3), 4);
+            XBase.BeginDraw();
+            XBase.EndDraw(TestGame.Elapsed(0.5));
+            Assert.Equal(NotDrawn, DrawParticles(0));
+
+            XParticle lasting = new XParticle(game.Content.Load<Texture2D>("spark"), Matrix.Identity, Matrix.Identity, -999);
+            lasting.StartEffect(new Vector3(1, 2, 3), 4);
+            DrawParticles(10000);
+            Assert.Equal(Matrix.CreateTranslation(new Vector3(1, 2, 3)), DrawParticles(0));
+            Assert.True(lasting.IsActive);
+
+            lasting.StopEffect();
+            Assert.False(lasting.IsActive);
+            Assert.Equal(NotDrawn, DrawParticles(0));
+        }
+
+        [Fact]
+        public void StartEffectOnARunningParticleChangesNothing()
+        {
+            Matrix spin = Matrix.CreateRotationZ(0.5f), stretch = Matrix.CreateScale(2, 1, 1);
+            XParticle particle = new XParticle("spark", spin, stretch, -999);
+            particle.StartEffect(new Vector3(1, 0, 0), 4);
+            particle.StartEffect(new Vector3(5, 5, 5), 4);
+
+            Matrix drawn = DrawParticles(0);
+            particle.StopEffect();
+
+            Assert.Equal(stretch * spin * Matrix.CreateTranslation(new Vector3(1, 0, 0)), drawn);
+        }
+    }
+
+    public class PostProcessorTests
+    {
+        private readonly TestGame game = TestGame.Instance;
+
+        [Fact]
+        public void EveryShaderTypeSelectsItsOwnTechniqueOfThePostProcessShader()
+        {
+            Effect shader = game.Content.Load<Effect>("XPostProcessShader");
+            ShaderType[] types = (ShaderType[])Enum.GetValues(typeof(ShaderType));
+
+            EffectTechnique[] selected = types.Select(type =>
+            {
+                XPostProcessor.SetTechnique(type, 2);
+                Assert.Equal(type.ToString(), XPostProcessor.GetTechnique());
+                Assert.Equal(2, shader.Parameters["xScaleFactor"].GetValueSingle());
+                return shader.CurrentTechnique;
+            }).ToArray();
+
+            Assert.Equal(shader.Techniques, selected);
+        }
+    }
+
+    public class DebugTests
+    {
+        private readonly TestGame game = TestGame.Instance;
+
+        [Fact]
+        public void SaveScreenShotsWritesTheThreeCapturesAtTheViewportsSize()
+        {
+            string name = Path.Combine(Path.GetTempPath(), "xploit001-" + Guid.NewGuid());
+
+            game.Debug.SaveScreenShots(name);
+
+            foreach (string capture in new[] { "_FINAL.png", "_DEPTHLIGHT.png", "_SHADOW.png" })
+            {
+                ImageResult image = ImageResult.FromMemory(File.ReadAllBytes(name + capture));
+                Assert.Equal(game.GraphicsDevice.Viewport.Width, image.Width);
+                Assert.Equal(game.GraphicsDevice.Viewport.Height, image.Height);
+                File.Delete(name + capture);
+            }
+        }
+
+        [Fact]
+        public void ASecondXDebugThrows()
+        {
+            Assert.NotNull(game.Debug);
+            Assert.Throws<Exception>(() => new XDebug());
+        }
+    }
+}
