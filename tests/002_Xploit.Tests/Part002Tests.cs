@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using StbImageSharp;
+using Xunit;
+
+namespace Xploit.Tests
+{
+    public partial class TestGame
+    {
+        private static partial XModel LoadModel(string asset) { return new XMeshModel(asset); }
+    }
+
+    public class FrameTests
+    {
+        private readonly TestGame game = TestGame.Instance;
+
+        [Fact]
+        public void AGameThatInitializesInLoadContentDrawsAFrame()
+        {
+            Assert.Equal(1, game.Frames);
+            foreach (Effect effect in game.Effects("twomesh"))
+                effect.CurrentTechnique = null;
+
+            XBase.BeginDraw();
+            game.Model.Draw();
+            XBase.EndDraw(TestGame.Elapsed(0));
+
+            Assert.All(game.Effects("twomesh"), effect => Assert.Equal("ShadowedScene", effect.CurrentTechnique.Name));
+        }
+
+        [Fact]
+        public void EveryPassAndScreenshotIsClearedToTheBackgroundColor()
+        {
+            Color background = new Color(10, 200, 30);
+            string name = Path.Combine(Path.GetTempPath(), "xploit002-" + Guid.NewGuid());
+
+            XBase.BackgroundColor = background;
+            XBase.BeginDraw();
+            XBase.EndDraw(TestGame.Elapsed(0));
+            game.Debug.SaveScreenShots(name);
+
+            foreach (string capture in new[] { "_FINAL.png", "_DEPTHLIGHT.png", "_SHADOW.png" })
+            {
+                byte[] pixels = ImageResult.FromMemory(File.ReadAllBytes(name + capture), ColorComponents.RedGreenBlue).Data;
+                Assert.Equal(new byte[] { 10, 200, 30 }, pixels.Distinct());
+                File.Delete(name + capture);
+            }
+        }
+    }
+
+    public class ModelTests
+    {
+        private readonly TestGame game = TestGame.Instance;
+        private readonly XMeshModel model = (XMeshModel)TestGame.Instance.Model;
+
+        [Fact]
+        public void UpdateModelWithAWorldSetsEachMeshsBoneTimesWorld()
+        {
+            Model loaded = game.Content.Load<Model>("twomesh");
+            Matrix[] bones = new Matrix[loaded.Bones.Count];
+            loaded.CopyAbsoluteBoneTransformsTo(bones);
+            Matrix world = Matrix.CreateTranslation(new Vector3(0, 0, -4));
+
+            model.UpdateModel(world);
+
+            foreach (ModelMesh mesh in loaded.Meshes)
+            {
+                EffectParameterCollection parameters = mesh.Effects.Single().Parameters;
+                Assert.Equal(bones[mesh.ParentBone.Index] * world, parameters["xWorld"].GetValueMatrix());
+                Assert.Equal(parameters["xWorld"].GetValueMatrix() * parameters["xViewProjection"].GetValueMatrix(),
+                             parameters["xWorldViewProjection"].GetValueMatrix());
+            }
+        }
+
+        [Fact]
+        public void TheFieldOfViewOverloadsReachAModelAtItsNextUpdateModel()
+        {
+            Vector3 eye = new Vector3(2, 3, 9), lamp = new Vector3(-5, 8, 1);
+            float aspect = game.GraphicsDevice.Viewport.AspectRatio;
+            Matrix view = Matrix.CreateLookAt(eye, Vector3.Zero, Vector3.UnitY) * Matrix.CreatePerspectiveFieldOfView(1.2f, aspect, 0.5f, 80);
+            Matrix lightView = Matrix.CreateLookAt(lamp, Vector3.Zero, Vector3.UnitY) * Matrix.CreatePerspectiveFieldOfView(0.7f, aspect, 2, 40);
+            model.UpdateModel();
+            Matrix before = game.Effects("twomesh")[0].Parameters["xViewProjection"].GetValueMatrix();
+
+            XBase.UpdateCamera(eye, Vector3.Zero, 1.2f, 0.5f, 80);
+            XBase.UpdateLight(lamp, Vector3.Zero, 2, 0.25f, 0.7f, 2, 40);
+            Assert.Equal(before, game.Effects("twomesh")[0].Parameters["xViewProjection"].GetValueMatrix());
+
+            model.UpdateModel();
+            Assert.All(game.Effects("twomesh"), effect =>
+            {
+                Assert.Equal(view, effect.Parameters["xViewProjection"].GetValueMatrix());
+                Assert.Equal(effect.Parameters["xWorld"].GetValueMatrix() * lightView,
+                             effect.Parameters["xLightsWorldViewProjection"].GetValueMatrix());
+                Assert.Equal(lamp, effect.Parameters["xLightPos"].GetValueVector3());
+            });
+        }
+    }
+
+    public class ParticleTests
+    {
+        private readonly TestGame game = TestGame.Instance;
+
+        [Fact]
+        public void StaticFirstDecidesTheOrderOfTheStaticAndContinuousAnimations()
+        {
+            Matrix spin = Matrix.CreateRotationZ(0.5f), stretch = Matrix.CreateScale(2, 1, 1);
+            Matrix place = Matrix.CreateTranslation(new Vector3(1, 2, 3));
+            EffectParameter world = game.Content.Load<Effect>("XParticleShader").Parameters["xWorld"];
+
+            foreach (bool staticFirst in new[] { true, false })
+            {
+                XParticle particle = new XParticle("spark", -999);
+                particle.StartEffect(new Vector3(1, 2, 3), spin, stretch, staticFirst, 4);
+                XParticle.DrawParticles(TestGame.Elapsed(0));
+                particle.StopEffect();
+
+                Assert.Equal((staticFirst ? stretch * spin : spin * stretch) * place, world.GetValueMatrix());
+            }
+        }
+    }
+}

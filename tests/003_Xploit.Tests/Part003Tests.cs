@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using XploitSkinner;
+using Xunit;
+
+namespace Xploit.Tests
+{
+    public partial class TestGame
+    {
+        private static partial XModel LoadModel(string asset) { return new XMeshModel(asset); }
+
+        /// <summary>Queues the models for one frame and draws it.</summary>
+        public static void DrawFrame(double seconds, params XModel[] models)
+        {
+            XBase.BeginDraw();
+            foreach (XModel model in models)
+                model.Draw();
+            XBase.EndDraw(Elapsed(seconds));
+        }
+    }
+
+    public class FrameTests
+    {
+        private readonly TestGame game = TestGame.Instance;
+
+        [Fact]
+        public void AGameDrawsAFrameAndASecondInitializeKeepsTheFirstGamesState()
+        {
+            Assert.Equal(1, game.Frames);
+            SpriteBatch spriteBatch = XBase.SpriteBatch;
+
+            XBase.Initialize(new Game());
+            TestGame.DrawFrame(0, game.Model);
+
+            Assert.Same(spriteBatch, XBase.SpriteBatch);
+        }
+
+        [Fact]
+        public void EveryShaderTypeSelectsItsOwnTechniqueOfThePostProcessShader()
+        {
+            Effect shader = game.Content.Load<Effect>("XPostProcessShader");
+            ShaderType[] types = (ShaderType[])Enum.GetValues(typeof(ShaderType));
+
+            EffectTechnique[] selected = types.Select(type =>
+            {
+                XPostProcessor.SetTechnique(type, 0.5f);
+                Assert.Equal(type.ToString(), XPostProcessor.GetTechnique());
+                Assert.Equal(0.5f, shader.Parameters["xScaleFactor"].GetValueSingle());
+                return shader.CurrentTechnique;
+            }).ToArray();
+
+            Assert.Equal(shader.Techniques, selected);
+        }
+    }
+
+    public class MeshModelTests
+    {
+        private readonly TestGame game = TestGame.Instance;
+
+        [Fact]
+        public void ASharedMeshModelDrawsWithItsOwnWorldAndTheCameraOfTheDraw()
+        {
+            XMeshModel first = (XMeshModel)game.Model;
+            XMeshModel shared = new XMeshModel(ref first);
+            Model model = game.Content.Load<Model>("twomesh");
+            Matrix[] bones = new Matrix[model.Bones.Count];
+            model.CopyAbsoluteBoneTransformsTo(bones);
+            Matrix lastBone = bones[model.Meshes.Last().ParentBone.Index];
+            Matrix left = Matrix.CreateTranslation(new Vector3(-2, 0, 0)), right = Matrix.CreateTranslation(new Vector3(2, 0, 0));
+            XCamera camera = new XCamera(game.GraphicsDevice);
+            camera.UpdateCamera(new Vector3(0, 3, 12), Vector3.Zero);
+            first.UpdateModel(left);
+            shared.UpdateModel(right);
+            XBase.UpdateCamera(new Vector3(0, 3, 12), Vector3.Zero);
+
+            TestGame.DrawFrame(0, shared);
+            Assert.All(game.Effects("twomesh"), effect =>
+            {
+                Assert.Equal(lastBone * right, effect.Parameters["xWorld"].GetValueMatrix());
+                Assert.Equal(lastBone * right * camera.viewProjection, effect.Parameters["xWorldViewProjection"].GetValueMatrix());
+            });
+
+            TestGame.DrawFrame(0, first);
+            Assert.All(game.Effects("twomesh"), effect => Assert.Equal(lastBone * left, effect.Parameters["xWorld"].GetValueMatrix()));
+        }
+    }
+
+    public class ParticleTests
+    {
+        private readonly TestGame game = TestGame.Instance;
+
+        [Fact]
+        public void AParticleIsDrawnUntilItsLifeIsReachedOrItIsStopped()
+        {
+            EffectParameter world = game.Content.Load<Effect>("XParticleShader").Parameters["xWorld"];
+            XParticle brief = new XParticle("spark", 1), lasting = new XParticle("spark", -999);
+            lasting.StartEffect(new Vector3(2, 0, 0), Matrix.Identity, Matrix.Identity, false, 4);
+            brief.StartEffect(new Vector3(1, 0, 0), Matrix.Identity, Matrix.Identity, true, 4);
+            XParticle.DrawParticles(TestGame.Elapsed(1));
+
+            XParticle.DrawParticles(TestGame.Elapsed(1000));
+            Assert.Equal(Matrix.CreateTranslation(new Vector3(2, 0, 0)), world.GetValueMatrix());
+
+            lasting.StopEffect();
+            world.SetValue(Matrix.Identity);
+            XParticle.DrawParticles(TestGame.Elapsed(0));
+            Assert.Equal(Matrix.Identity, world.GetValueMatrix());
+        }
+    }
+
+    public class SkinnedModelTests
+    {
+        private static readonly Matrix World = Matrix.CreateTranslation(new Vector3(1, 2, 3));
+        private readonly TestGame game = TestGame.Instance;
+        private static XSkinnedModel skinned;
+
+        public SkinnedModelTests()
+        {
+            skinned = skinned ?? new XSkinnedModel("skinned");
+        }
+
+        private Matrix[] BonesDrawn()
+        {
+            TestGame.DrawFrame(0, skinned);
+            return game.Effects("skinned")[0].Parameters["xBones"].GetValueMatrixArray(3);
+        }
+
+        [Fact]
+        public void TheBonesHandedToTheShaderAtADrawAreTheClipsSkinTransformsAtThatTime()
+        {
+            skinned.StartAnimation("Stretch");
+            skinned.UpdateModel(TestGame.Elapsed(0.75), World);
+
+            Matrix up = Matrix.CreateTranslation(new Vector3(0, 0.5f, 0));
+            Assert.Equal(new[] { World, up * World, up * World }, BonesDrawn());
+        }
+
+        [Fact]
+        public void StartAnimationByAnUnknownNameOrAnIndexPastTheEndKeepsTheClipPlaying()
+        {
+            SkinningData data = (SkinningData)game.Content.Load<Model>("skinned").Tag;
+            Assert.Equal(new[] { "Stretch", "Wave" }, skinned.GetAnimationsStrings());
+            Assert.Equal(2, skinned.GetAnimationCount());
+
+            skinned.StartAnimation(1);
+            skinned.UpdateModel(TestGame.Elapsed(0.75), World);
+            skinned.StartAnimation("Jump");
+            skinned.StartAnimation(2);
+            skinned.UpdateModel(TestGame.Elapsed(0.5), World);
+
+            Matrix wave = data.AnimationClips["Wave"].Keyframes[1].Transform;
+            Matrix arm = data.BindPose[1] * (data.BindPose[0] * World);
+            Assert.Equal(data.InverseBindPose[2] * (wave * arm), BonesDrawn()[2]);
+        }
+
+        [Fact]
+        public void AModelWithoutSkinningDataThrows()
+        {
+            Assert.Throws<InvalidOperationException>(() => new XSkinnedModel("box"));
+        }
+    }
+
+    public class AnimationPlayerTests
+    {
+        private static Matrix Move(float x, float y, float z)
+        {
+            return Matrix.CreateTranslation(new Vector3(x, y, z));
+        }
+
+        private static Matrix[] Pose(AnimationPlayer player, double seconds, bool relative, Matrix root)
+        {
+            player.Update(TimeSpan.FromSeconds(seconds), relative, root);
+            return player.GetSkinTransforms().ToArray();
+        }
+
+        [Fact]
+        public void EachBoneTakesItsLatestKeyframeComposedUnderItsParentAndTheClipWraps()
+        {
+            AnimationClip clip = new AnimationClip(TimeSpan.FromSeconds(1), new List<Keyframe>
+            {
+                new Keyframe(0, TimeSpan.Zero, Move(1, 0, 0)),
+                new Keyframe(0, TimeSpan.FromSeconds(0.5), Move(2, 0, 0)),
+                new Keyframe(1, TimeSpan.FromSeconds(0.5), Move(0, 3, 0)),
+            });
+            SkinningData data = new SkinningData(new Dictionary<string, AnimationClip> { { "Clip", clip } },
+                                                 new List<Matrix> { Matrix.Identity, Move(0, 1, 0) },
+                                                 new List<Matrix> { Matrix.Identity, Move(0, -1, 0) },
+                                                 new List<int> { -1, 0 });
+            AnimationPlayer player = new AnimationPlayer(data);
+            player.StartClip(clip);
+
+            Assert.Equal(new[] { Move(1, 0, 5), Move(1, 0, 5) }, Pose(player, 0.25, false, Move(0, 0, 5)));
+            Assert.Equal(new[] { Move(2, 0, 0), Move(2, 2, 0) }, Pose(player, 0.5, false, Matrix.Identity));
+            Assert.Equal(new[] { Move(1, 0, 0), Move(1, 0, 0) }, Pose(player, 1.25, false, Matrix.Identity));
+            Assert.Equal(new[] { Move(2, 0, 0), Move(2, 2, 0) }, Pose(player, 0.25, true, Matrix.Identity));
+        }
+    }
+}
