@@ -10,7 +10,7 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public List<ModelBone> Bones { get; private set; }
         public List<ModelMesh> Meshes { get; private set; }
-        public object Tag { get; set; }
+        public object Tag { get; private set; }
 
         internal Model(List<ModelBone> bones, List<ModelMesh> meshes, object tag)
         {
@@ -31,7 +31,7 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public int Index { get; internal set; }
         public ModelBone Parent { get; internal set; }
-        public Matrix Transform { get; set; }
+        public Matrix Transform { get; internal set; }
     }
 
     public class ModelMesh

@@ -10,19 +10,10 @@ namespace XploitExample
     /// post-processing technique, the FPS overlay and screenshots. It exits after four seconds of
     /// game time.
     /// </summary>
-    public class ExampleGame : Game
+    public partial class ExampleGame
     {
-        GraphicsDeviceManager graphics;
-        XDebug debug;
         XModel model;
         XParticle spark, glow;
-        int shader = -1;
-
-        public ExampleGame()
-        {
-            graphics = new GraphicsDeviceManager(this);
-            Content.RootDirectory = "Content";
-        }
 
         protected override void LoadContent()
         {
@@ -48,24 +39,12 @@ namespace XploitExample
         protected override void Update(GameTime gameTime)
         {
             double seconds = gameTime.TotalGameTime.TotalSeconds;
-            int next = (int)(seconds * 4);
-            if (next != shader && next < 13)
-            {
-                shader = next;
-                XPostProcessor.SetTechnique((ShaderType)shader, 1.0f);
-                Console.WriteLine("SetTechnique({0}): GetTechnique gives {1}", (ShaderType)shader, XPostProcessor.GetTechnique());
-            }
             if (seconds >= 3.5 && glow.IsActive)
             {
                 glow.StopEffect();
                 Console.WriteLine("Stopped glow: IsActive {0}; spark: IsActive {1}", glow.IsActive, spark.IsActive);
             }
-            if (seconds >= 4)
-            {
-                debug.SaveScreenShots("xploit001");
-                Console.WriteLine("Saved xploit001_FINAL.png, xploit001_DEPTHLIGHT.png and xploit001_SHADOW.png");
-                Exit();
-            }
+            StepShadersAndFinish(gameTime, "xploit001");
         }
 
         protected override void Draw(GameTime gameTime)
@@ -74,11 +53,6 @@ namespace XploitExample
             model.Draw();
             XBase.EndDraw(gameTime);
             debug.ShowFPS(gameTime);
-        }
-
-        static void Main()
-        {
-            new ExampleGame().Run();
         }
     }
 }

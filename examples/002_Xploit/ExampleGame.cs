@@ -9,19 +9,10 @@ namespace XploitExample
     /// moved with both overloads, two particles, every post-processing technique, the FPS overlay
     /// and screenshots. It exits after four seconds of game time.
     /// </summary>
-    public class ExampleGame : Game
+    public partial class ExampleGame
     {
-        GraphicsDeviceManager graphics;
-        XDebug debug;
         XMeshModel model;
         XParticle spark, glow;
-        int shader = -1;
-
-        public ExampleGame()
-        {
-            graphics = new GraphicsDeviceManager(this);
-            Content.RootDirectory = "Content";
-        }
 
         protected override void LoadContent()
         {
@@ -51,13 +42,6 @@ namespace XploitExample
         protected override void Update(GameTime gameTime)
         {
             double seconds = gameTime.TotalGameTime.TotalSeconds;
-            int next = (int)(seconds * 4);
-            if (next != shader && next < 13)
-            {
-                shader = next;
-                XPostProcessor.SetTechnique((ShaderType)shader, 1.0f);
-                Console.WriteLine("SetTechnique({0}): GetTechnique gives {1}", (ShaderType)shader, XPostProcessor.GetTechnique());
-            }
             if (seconds >= 3.5 && glow.IsActive)
             {
                 XBase.UpdateCamera(new Vector3(0, 6, 10), Vector3.Zero, MathHelper.PiOver2, 0.5f, 100);
@@ -67,12 +51,7 @@ namespace XploitExample
                 glow.StopEffect();
                 Console.WriteLine("Stopped glow: IsActive {0}; spark: IsActive {1}", glow.IsActive, spark.IsActive);
             }
-            if (seconds >= 4)
-            {
-                debug.SaveScreenShots("xploit002");
-                Console.WriteLine("Saved xploit002_FINAL.png, xploit002_DEPTHLIGHT.png and xploit002_SHADOW.png");
-                Exit();
-            }
+            StepShadersAndFinish(gameTime, "xploit002");
         }
 
         protected override void Draw(GameTime gameTime)
@@ -81,11 +60,6 @@ namespace XploitExample
             model.Draw();
             XBase.EndDraw(gameTime);
             debug.ShowFPS(gameTime);
-        }
-
-        static void Main()
-        {
-            new ExampleGame().Run();
         }
     }
 }

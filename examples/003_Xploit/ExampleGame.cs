@@ -10,21 +10,13 @@ namespace XploitExample
     /// XSkinnedModel and its copy, two particles, every post-processing technique, a sprite through
     /// XBase.SpriteBatch, the FPS overlay and screenshots. It exits after four seconds of game time.
     /// </summary>
-    public class ExampleGame : Game
+    public partial class ExampleGame
     {
-        GraphicsDeviceManager graphics;
-        XDebug debug;
         XMeshModel model, sharedModel;
         XSkinnedModel skinned, skinnedCopy;
         XParticle spark, glow;
         Texture2D sparkTexture;
-        int shader = -1;
-
-        public ExampleGame()
-        {
-            graphics = new GraphicsDeviceManager(this);
-            Content.RootDirectory = "Content";
-        }
+        bool waving;
 
         protected override void LoadContent()
         {
@@ -71,29 +63,18 @@ namespace XploitExample
             skinned.UpdateModel(gameTime, Matrix.CreateTranslation(new Vector3(0, 0, -3)));
             skinnedCopy.UpdateModel(gameTime, Matrix.CreateTranslation(new Vector3(0, 0, 3)));
 
-            int next = (int)(seconds * 4);
-            if (next != shader && next < 13)
+            if (seconds >= 2 && !waving)
             {
-                shader = next;
-                XPostProcessor.SetTechnique((ShaderType)shader, 1.0f);
-                Console.WriteLine("SetTechnique({0}): GetTechnique gives {1}", (ShaderType)shader, XPostProcessor.GetTechnique());
-                if (shader == 6)
-                {
-                    skinned.StartAnimation("Wave");
-                    Console.WriteLine("The skinned model switched to the clip named Wave");
-                }
+                waving = true;
+                skinned.StartAnimation("Wave");
+                Console.WriteLine("The skinned model switched to the clip named Wave");
             }
             if (seconds >= 3.5 && glow.IsActive)
             {
                 glow.StopEffect();
                 Console.WriteLine("Stopped glow: IsActive {0}; spark: IsActive {1}", glow.IsActive, spark.IsActive);
             }
-            if (seconds >= 4)
-            {
-                debug.SaveScreenShots("xploit003");
-                Console.WriteLine("Saved xploit003_FINAL.png, xploit003_DEPTHLIGHT.png and xploit003_SHADOW.png");
-                Exit();
-            }
+            StepShadersAndFinish(gameTime, "xploit003");
         }
 
         protected override void Draw(GameTime gameTime)
@@ -109,11 +90,6 @@ namespace XploitExample
             XBase.SpriteBatch.Draw(sparkTexture, new Vector2(760, 560), Color.White);
             XBase.SpriteBatch.End();
             debug.ShowFPS(gameTime);
-        }
-
-        static void Main()
-        {
-            new ExampleGame().Run();
         }
     }
 }

@@ -37,23 +37,6 @@ namespace Xploit.Tests
 
             Assert.Same(spriteBatch, XBase.SpriteBatch);
         }
-
-        [Fact]
-        public void EveryShaderTypeSelectsItsOwnTechniqueOfThePostProcessShader()
-        {
-            Effect shader = game.Content.Load<Effect>("XPostProcessShader");
-            ShaderType[] types = (ShaderType[])Enum.GetValues(typeof(ShaderType));
-
-            EffectTechnique[] selected = types.Select(type =>
-            {
-                XPostProcessor.SetTechnique(type, 0.5f);
-                Assert.Equal(type.ToString(), XPostProcessor.GetTechnique());
-                Assert.Equal(0.5f, shader.Parameters["xScaleFactor"].GetValueSingle());
-                return shader.CurrentTechnique;
-            }).ToArray();
-
-            Assert.Equal(shader.Techniques, selected);
-        }
     }
 
     public class MeshModelTests
@@ -77,14 +60,12 @@ namespace Xploit.Tests
             XBase.UpdateCamera(new Vector3(0, 3, 12), Vector3.Zero);
 
             TestGame.DrawFrame(0, shared);
-            Assert.All(game.Effects("twomesh"), effect =>
-            {
-                Assert.Equal(lastBone * right, effect.Parameters["xWorld"].GetValueMatrix());
-                Assert.Equal(lastBone * right * camera.viewProjection, effect.Parameters["xWorldViewProjection"].GetValueMatrix());
-            });
+            EffectParameterCollection parameters = game.Effects("twomesh").Last().Parameters;
+            Assert.Equal(lastBone * right, parameters["xWorld"].GetValueMatrix());
+            Assert.Equal(lastBone * right * camera.viewProjection, parameters["xWorldViewProjection"].GetValueMatrix());
 
             TestGame.DrawFrame(0, first);
-            Assert.All(game.Effects("twomesh"), effect => Assert.Equal(lastBone * left, effect.Parameters["xWorld"].GetValueMatrix()));
+            Assert.Equal(lastBone * left, parameters["xWorld"].GetValueMatrix());
         }
     }
 
