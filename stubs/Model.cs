@@ -30,8 +30,8 @@ namespace Microsoft.Xna.Framework.Graphics
     public class ModelBone
     {
         public int Index { get; internal set; }
-        public ModelBone Parent { get; internal set; }
-        public Matrix Transform { get; internal set; }
+        internal ModelBone Parent { get; set; }
+        internal Matrix Transform { get; set; }
     }
 
     public class ModelMesh
