@@ -20,7 +20,6 @@ namespace Xploit.Tests
 
         public XDebug Debug;
         public XModel Model;
-        public int Frames;
 
         private TestGame()
         {
@@ -42,7 +41,6 @@ namespace Xploit.Tests
             Model.Draw();
             XBase.EndDraw(gameTime);
             Debug.ShowFPS(gameTime);
-            Frames++;
             Exit();
         }
 

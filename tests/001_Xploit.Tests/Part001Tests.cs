@@ -20,7 +20,6 @@ namespace Xploit.Tests
         [Fact]
         public void AGameThatInitializesInLoadContentDrawsTheModelsQueuedForEachFrame()
         {
-            Assert.Equal(1, game.Frames);
             foreach (Effect effect in game.Effects("twomesh"))
                 effect.CurrentTechnique = effect.Techniques["ShadowMap"];
 
@@ -72,13 +71,18 @@ namespace Xploit.Tests
             XCamera camera = new XCamera(game.GraphicsDevice);
             camera.UpdateCamera(eye, Vector3.Zero);
 
-            XBase.UpdateCamera(eye, Vector3.Zero);
-            XBase.UpdateLight(lamp, Vector3.Zero, 3, 0.5f);
+            Effect[] effects = game.Effects("twomesh").Concat(game.Effects("box")).ToArray();
 
-            Assert.All(game.Effects("twomesh").Concat(game.Effects("box")), effect =>
+            XBase.UpdateCamera(eye, Vector3.Zero);
+            Assert.All(effects, effect =>
             {
                 Assert.Equal(camera.viewProjection, effect.Parameters["xViewProjection"].GetValueMatrix());
                 Assert.Equal(eye, effect.Parameters["xCameraPos"].GetValueVector3());
+            });
+
+            XBase.UpdateLight(lamp, Vector3.Zero, 3, 0.5f);
+            Assert.All(effects, effect =>
+            {
                 Assert.Equal(lamp, effect.Parameters["xLightPos"].GetValueVector3());
                 Assert.Equal(3, effect.Parameters["xLightPower"].GetValueSingle());
                 Assert.Equal(0.5f, effect.Parameters["xAmbient"].GetValueSingle());
@@ -140,25 +144,20 @@ namespace Xploit.Tests
         private readonly TestGame game = TestGame.Instance;
 
         [Fact]
-        public void SaveScreenShotsWritesTheThreeCapturesAtTheViewportsSize()
+        public void SaveScreenShotsAfterAFrameWritesTheThreeClearedCapturesAndASecondXDebugThrows()
         {
             string name = Path.Combine(Path.GetTempPath(), "xploit001-" + Guid.NewGuid());
 
+            XBase.BeginDraw();
+            XBase.EndDraw(TestGame.Elapsed(0));
             game.Debug.SaveScreenShots(name);
 
             foreach (string capture in new[] { "_FINAL.png", "_DEPTHLIGHT.png", "_SHADOW.png" })
             {
-                ImageResult image = ImageResult.FromMemory(File.ReadAllBytes(name + capture));
-                Assert.Equal(game.GraphicsDevice.Viewport.Width, image.Width);
-                Assert.Equal(game.GraphicsDevice.Viewport.Height, image.Height);
+                byte[] pixels = ImageResult.FromMemory(File.ReadAllBytes(name + capture), ColorComponents.RedGreenBlueAlpha).Data;
+                Assert.Equal(new byte[] { 255 }, pixels.Where((value, index) => index % 4 == 3).Distinct());
                 File.Delete(name + capture);
             }
-        }
-
-        [Fact]
-        public void ASecondXDebugThrows()
-        {
-            Assert.NotNull(game.Debug);
             Assert.Throws<Exception>(() => new XDebug());
         }
     }

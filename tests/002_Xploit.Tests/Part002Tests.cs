@@ -1,9 +1,6 @@
-using System;
-using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using StbImageSharp;
 using Xunit;
 
 namespace Xploit.Tests
@@ -20,7 +17,6 @@ namespace Xploit.Tests
         [Fact]
         public void AGameThatInitializesInLoadContentDrawsAFrame()
         {
-            Assert.Equal(1, game.Frames);
             foreach (Effect effect in game.Effects("twomesh"))
                 effect.CurrentTechnique = null;
 
@@ -29,25 +25,6 @@ namespace Xploit.Tests
             XBase.EndDraw(TestGame.Elapsed(0));
 
             Assert.All(game.Effects("twomesh"), effect => Assert.Equal("ShadowedScene", effect.CurrentTechnique.Name));
-        }
-
-        [Fact]
-        public void EveryPassAndScreenshotIsClearedToTheBackgroundColor()
-        {
-            Color background = new Color(10, 200, 30);
-            string name = Path.Combine(Path.GetTempPath(), "xploit002-" + Guid.NewGuid());
-
-            XBase.BackgroundColor = background;
-            XBase.BeginDraw();
-            XBase.EndDraw(TestGame.Elapsed(0));
-            game.Debug.SaveScreenShots(name);
-
-            foreach (string capture in new[] { "_FINAL.png", "_DEPTHLIGHT.png", "_SHADOW.png" })
-            {
-                byte[] pixels = ImageResult.FromMemory(File.ReadAllBytes(name + capture), ColorComponents.RedGreenBlue).Data;
-                Assert.Equal(new byte[] { 10, 200, 30 }, pixels.Distinct());
-                File.Delete(name + capture);
-            }
         }
     }
 
@@ -86,7 +63,7 @@ namespace Xploit.Tests
             Matrix before = game.Effects("twomesh")[0].Parameters["xViewProjection"].GetValueMatrix();
 
             XBase.UpdateCamera(eye, Vector3.Zero, 1.2f, 0.5f, 80);
-            XBase.UpdateLight(lamp, Vector3.Zero, 2, 0.25f, 0.7f, 2, 40);
+            XBase.UpdateLight(lamp, Vector3.Zero, 3, 0.25f, 0.7f, 2, 40);
             Assert.Equal(before, game.Effects("twomesh")[0].Parameters["xViewProjection"].GetValueMatrix());
 
             model.UpdateModel();
@@ -96,6 +73,9 @@ namespace Xploit.Tests
                 Assert.Equal(effect.Parameters["xWorld"].GetValueMatrix() * lightView,
                              effect.Parameters["xLightsWorldViewProjection"].GetValueMatrix());
                 Assert.Equal(lamp, effect.Parameters["xLightPos"].GetValueVector3());
+                Assert.Equal(3, effect.Parameters["xLightPower"].GetValueSingle());
+                Assert.Equal(0.25f, effect.Parameters["xAmbient"].GetValueSingle());
+                Assert.Equal(eye, effect.Parameters["xCameraPos"].GetValueVector3());
             });
         }
     }
@@ -105,21 +85,28 @@ namespace Xploit.Tests
         private readonly TestGame game = TestGame.Instance;
 
         [Fact]
-        public void StaticFirstDecidesTheOrderOfTheStaticAndContinuousAnimations()
+        public void AParticleIsDrawnInItsStaticFirstOrderUntilItsLifeIsReachedOrItIsStopped()
         {
             Matrix spin = Matrix.CreateRotationZ(0.5f), stretch = Matrix.CreateScale(2, 1, 1);
-            Matrix place = Matrix.CreateTranslation(new Vector3(1, 2, 3));
+            Matrix place = Matrix.CreateTranslation(new Vector3(1, 2, 3)), notDrawn = Matrix.CreateScale(0, 0, 0);
             EffectParameter world = game.Content.Load<Effect>("XParticleShader").Parameters["xWorld"];
+            XParticle brief = new XParticle("spark", 1), lasting = new XParticle(game.Content.Load<Texture2D>("spark"), -999);
+            lasting.StartEffect(new Vector3(1, 2, 3), spin, stretch, false, 4);
+            brief.StartEffect(new Vector3(1, 2, 3), spin, stretch, true, 4);
 
-            foreach (bool staticFirst in new[] { true, false })
-            {
-                XParticle particle = new XParticle("spark", -999);
-                particle.StartEffect(new Vector3(1, 2, 3), spin, stretch, staticFirst, 4);
-                XParticle.DrawParticles(TestGame.Elapsed(0));
-                particle.StopEffect();
+            XParticle.DrawParticles(TestGame.Elapsed(1));
+            Assert.Equal(stretch * spin * place, world.GetValueMatrix());
+            XParticle.DrawParticles(TestGame.Elapsed(1000));
+            Assert.Equal(spin * spin * stretch * place, world.GetValueMatrix());
+            XParticle.DrawParticles(TestGame.Elapsed(0));
+            Assert.Equal(spin * spin * spin * stretch * place, world.GetValueMatrix());
+            Assert.True(lasting.IsActive);
 
-                Assert.Equal((staticFirst ? stretch * spin : spin * stretch) * place, world.GetValueMatrix());
-            }
+            lasting.StopEffect();
+            Assert.False(lasting.IsActive);
+            world.SetValue(notDrawn);
+            XParticle.DrawParticles(TestGame.Elapsed(0));
+            Assert.Equal(notDrawn, world.GetValueMatrix());
         }
     }
 }

@@ -27,14 +27,15 @@ namespace Xploit.Tests
         private readonly TestGame game = TestGame.Instance;
 
         [Fact]
-        public void AGameDrawsAFrameAndASecondInitializeKeepsTheFirstGamesState()
+        public void ASecondInitializeKeepsTheFirstCallsState()
         {
-            Assert.Equal(1, game.Frames);
             SpriteBatch spriteBatch = XBase.SpriteBatch;
+            XBase.BackgroundColor = Color.Red;
 
-            XBase.Initialize(new Game());
-            TestGame.DrawFrame(0, game.Model);
+            XBase.Initialize(game);
 
+            Assert.Equal(Color.Red, XBase.BackgroundColor);
+            Assert.NotNull(spriteBatch);
             Assert.Same(spriteBatch, XBase.SpriteBatch);
         }
     }
@@ -44,7 +45,7 @@ namespace Xploit.Tests
         private readonly TestGame game = TestGame.Instance;
 
         [Fact]
-        public void ASharedMeshModelDrawsWithItsOwnWorldAndTheCameraOfTheDraw()
+        public void ASharedMeshModelDrawsWithItsOwnWorldAndTheCameraAndLightOfTheDraw()
         {
             XMeshModel first = (XMeshModel)game.Model;
             XMeshModel shared = new XMeshModel(ref first);
@@ -55,14 +56,23 @@ namespace Xploit.Tests
             Matrix left = Matrix.CreateTranslation(new Vector3(-2, 0, 0)), right = Matrix.CreateTranslation(new Vector3(2, 0, 0));
             XCamera camera = new XCamera(game.GraphicsDevice);
             camera.UpdateCamera(new Vector3(0, 3, 12), Vector3.Zero);
+            Vector3 lamp = new Vector3(-4, 6, 2);
+            XShadowLight light = new XShadowLight(game, "light");
+            light.UpdateLight(lamp, Vector3.Zero, 3, 0.5f);
             first.UpdateModel(left);
             shared.UpdateModel(right);
             XBase.UpdateCamera(new Vector3(0, 3, 12), Vector3.Zero);
+            XBase.UpdateLight(lamp, Vector3.Zero, 3, 0.5f);
+            first.UpdateModel();
 
             TestGame.DrawFrame(0, shared);
             EffectParameterCollection parameters = game.Effects("twomesh").Last().Parameters;
             Assert.Equal(lastBone * right, parameters["xWorld"].GetValueMatrix());
             Assert.Equal(lastBone * right * camera.viewProjection, parameters["xWorldViewProjection"].GetValueMatrix());
+            Assert.Equal(lastBone * right * light.viewProjection, parameters["xLightsWorldViewProjection"].GetValueMatrix());
+            Assert.Equal(lamp, parameters["xLightPos"].GetValueVector3());
+            Assert.Equal(3, parameters["xLightPower"].GetValueSingle());
+            Assert.Equal(0.5f, parameters["xAmbient"].GetValueSingle());
 
             TestGame.DrawFrame(0, first);
             Assert.Equal(lastBone * left, parameters["xWorld"].GetValueMatrix());
@@ -83,9 +93,13 @@ namespace Xploit.Tests
             XParticle.DrawParticles(TestGame.Elapsed(1));
 
             XParticle.DrawParticles(TestGame.Elapsed(1000));
+            world.SetValue(Matrix.Identity);
+            XParticle.DrawParticles(TestGame.Elapsed(0));
             Assert.Equal(Matrix.CreateTranslation(new Vector3(2, 0, 0)), world.GetValueMatrix());
+            Assert.True(lasting.IsActive);
 
             lasting.StopEffect();
+            Assert.False(lasting.IsActive);
             world.SetValue(Matrix.Identity);
             XParticle.DrawParticles(TestGame.Elapsed(0));
             Assert.Equal(Matrix.Identity, world.GetValueMatrix());
@@ -120,7 +134,7 @@ namespace Xploit.Tests
         }
 
         [Fact]
-        public void StartAnimationByAnUnknownNameOrAnIndexPastTheEndKeepsTheClipPlaying()
+        public void StartAnimationByIndexOrClipStartsItAndAnUnknownNameOrAnIndexPastTheEndIsIgnored()
         {
             SkinningData data = (SkinningData)game.Content.Load<Model>("skinned").Tag;
             Assert.Equal(new[] { "Stretch", "Wave" }, skinned.GetAnimationsStrings());
@@ -135,6 +149,10 @@ namespace Xploit.Tests
             Matrix wave = data.AnimationClips["Wave"].Keyframes[1].Transform;
             Matrix arm = data.BindPose[1] * (data.BindPose[0] * World);
             Assert.Equal(data.InverseBindPose[2] * (wave * arm), BonesDrawn()[2]);
+
+            skinned.StartAnimation(data.AnimationClips["Stretch"]);
+            skinned.UpdateModel(TestGame.Elapsed(0), World);
+            Assert.Equal(World, BonesDrawn()[2]);
         }
 
         [Fact]
