@@ -83,12 +83,16 @@ namespace Microsoft.Xna.Framework.Content
             foreach (BoneFile bone in file.Bones)
                 bones.Add(new ModelBone { Index = bones.Count, Parent = bone.Parent < 0 ? null : bones[bone.Parent], Transform = bone.Transform });
 
+            // Parts that name the same texture share one BasicEffect, as parts of one material do in a
+            // built model.
+            Dictionary<string, BasicEffect> effects = new Dictionary<string, BasicEffect>();
             List<ModelMesh> meshes = file.Meshes.Select(mesh => new ModelMesh
             {
                 ParentBone = bones[mesh.Bone],
                 MeshParts = mesh.Parts.Select(part => new ModelMeshPart
                 {
-                    Effect = new BasicEffect { Texture = part.Texture == null ? null : Load<Texture2D>(part.Texture) }
+                    Effect = effects.TryGetValue(part.Texture ?? "", out BasicEffect effect) ? effect
+                        : effects[part.Texture ?? ""] = new BasicEffect { Texture = part.Texture == null ? null : Load<Texture2D>(part.Texture) }
                 }).ToList()
             }).ToList();
 

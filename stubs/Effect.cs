@@ -74,6 +74,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public void SetValue(Matrix[] value) { this.value = value.Clone(); }
         public void SetValue(Texture2D value) { this.value = value; }
 
+        public bool GetValueBoolean() { return (bool)value; }
         public float GetValueSingle() { return (float)value; }
         public Vector3 GetValueVector3() { return (Vector3)value; }
         public Matrix GetValueMatrix() { return (Matrix)value; }

@@ -14,7 +14,7 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum ImageFileFormat { Png }
     public enum PrimitiveType { PointList }
     public enum SpriteBlendMode { None, AlphaBlend }
-    public enum SpriteSortMode { Deferred }
+    public enum SpriteSortMode { Deferred, Immediate }
     public enum SaveStateMode { SaveState }
     public enum VertexElementFormat { Single, Vector3 }
     public enum VertexElementMethod { Default }

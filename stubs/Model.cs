@@ -1,5 +1,5 @@
 // Stand-in for XNA Framework 3.1: models. Bones come parents first; a mesh's Effects are always
-// its parts' current effects, and Draw runs each of them through its current technique's passes.
+// its parts' current effects, each once, and Draw runs each of them through its current technique's passes.
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
@@ -39,7 +39,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public ModelBone ParentBone { get; internal set; }
         public List<ModelMeshPart> MeshParts { get; internal set; }
 
-        public IEnumerable<Effect> Effects { get { return MeshParts.Select(part => part.Effect); } }
+        public IEnumerable<Effect> Effects { get { return MeshParts.Select(part => part.Effect).Distinct(); } }
 
         public void Draw()
         {

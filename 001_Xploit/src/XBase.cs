@@ -96,9 +96,9 @@ namespace Xploit
                 foreach (XModel model in drawList)
                     model.DrawModel(DrawTechnique.DepthIntensity);
 
-                // Particles are drawn in this pass and again in the final one, so each particle's
-                // age and continuous animation advance twice per EndDraw.
-                XParticle.DrawParticles(gameTime);
+                // Particles are drawn in this pass and again in the final one. Here no time passes,
+                // so each particle's age and continuous animation advance once per EndDraw.
+                XParticle.DrawParticles(new GameTime());
 
             XPostProcessor.StopDepthIntensityCapture();
 

@@ -71,7 +71,7 @@ namespace Xploit
         /// <version> 1</version>
         public XModel(string asset)
         {
-            // Needs XBase.Initialize first, for X.effect, X.light and refModels. i counts effects
+            // Needs XBase.Initialize first, for X.effect, X.light and refModels. i counts mesh parts
             // in the first pass and is the next texture slot in the later passes.
             int i = 0;
             NoTexture = false;
@@ -93,15 +93,16 @@ namespace Xploit
              * Loading BasicEffect's texture
              */
             foreach (ModelMesh mesh in model.Meshes)
-                foreach (Effect currentEffect in mesh.Effects)
+                foreach (ModelMeshPart meshPart in mesh.MeshParts)
                 {
                     // Every mesh effect must be a BasicEffect, or this cast throws
                     // InvalidCastException.
-                    BasicEffect basicEffect = (BasicEffect)currentEffect;
+                    BasicEffect basicEffect = (BasicEffect)meshPart.Effect;
                     i++;
                 }
 
-            // NoTexture becomes true only when the model has no effects at all.
+            // NoTexture becomes true only when the model has no parts at all; a part without a
+            // texture is drawn solid below.
             if (i == 0) NoTexture = true;
 
             /*
@@ -109,12 +110,12 @@ namespace Xploit
              */
             textures = new Texture2D[i];
             i = 0;
-            // Textures are read here, before the effects are replaced below, because after the
+            // Textures are read here, one per part, before the effects are replaced below, because after the
             // replacement the BasicEffect textures are no longer reachable through mesh.Effects.
             foreach (ModelMesh mesh in model.Meshes)
-                foreach (Effect currentEffect in mesh.Effects)
+                foreach (ModelMeshPart meshPart in mesh.MeshParts)
                 {
-                    BasicEffect basicEffect = (BasicEffect)currentEffect;
+                    BasicEffect basicEffect = (BasicEffect)meshPart.Effect;
                     textures[i++] = basicEffect.Texture;
                 }
 
@@ -137,10 +138,10 @@ namespace Xploit
                  */
                 foreach (Effect currentEffect in mesh.Effects)
                 {
-                    // Relies on the clones enumerating in the same mesh and effect order as the
-                    // BasicEffects did, so each clone gets the texture of the effect it replaced.
+                    // Relies on the clones enumerating in mesh and part order, so each clone gets
+                    // the texture of the part it was given to.
                     currentEffect.Parameters["xTexture"].SetValue(textures[i++]);
-                    currentEffect.Parameters["xSolidBrown"].SetValue(NoTexture);
+                    currentEffect.Parameters["xSolidBrown"].SetValue(NoTexture || textures[i - 1] == null);
 
                     /* 
                      * Setting up default parameters for basic Effects
@@ -166,11 +167,12 @@ namespace Xploit
         /// </summary>
         public void UpdateModel()
         {
-            // Reuses the stored world, which holds the last mesh's transform from the latest
-            // UpdateModel(Matrix) call. XBase calls this after camera or light changes.
+            // Reuses each mesh's world from the latest UpdateModel(Matrix) call. XBase calls this
+            // after camera or light changes.
             foreach (ModelMesh mesh in model.Meshes)
                 foreach (Effect currentEffect in mesh.Effects)
                 {
+                    world = currentEffect.Parameters["xWorld"].GetValueMatrix();
                     currentEffect.Parameters["xWorldViewProjection"].SetValue(world *
                                                                               camera.viewProjection);
                     currentEffect.Parameters["xWorld"].SetValue(world);

@@ -105,7 +105,7 @@ namespace Xploit
          * Store entry to be removed 
          * If its lifetime is exceeded
          */
-        static XParticle remove_ref;
+        static List<XParticle> remove_ref = new List<XParticle>();
 
         public bool IsActive { get { return Active; } }
 
@@ -144,9 +144,8 @@ namespace Xploit
             // and DestinationBlend stay at One after this call.
             device.RenderState.DestinationBlend = Blend.One;
 
-            // Holds only one expired particle, the last one met in the loop. Others wait for later
-            // calls.
-            remove_ref = null;
+            // Holds every particle that expires in this call.
+            remove_ref.Clear();
 
             foreach (XParticle effect in particles)
             {
@@ -161,9 +160,11 @@ namespace Xploit
                 // translation to the start position.
                 effect.world = effect.s_animation * effect.current_frame * effect.Position;
 
-                // current_frame starts as c_animation, so after n draws it equals c_animation to
-                // the power n+1. With a 1 degree rotation, the tenth draw shows 10 degrees.
-                effect.current_frame *= effect.c_animation;
+                // current_frame starts as c_animation, so after n draws in which time passes it
+                // equals c_animation to the power n+1. With a 1 degree rotation, the tenth draw
+                // shows 10 degrees.
+                if (gameTime.ElapsedGameTime > TimeSpan.Zero)
+                    effect.current_frame *= effect.c_animation;
 
                 /*
                  * Call the Drawer code 
@@ -175,16 +176,18 @@ namespace Xploit
                  */
 
                 if (effect.die_time >= effect.lifespan && effect.lifespan != -999) 
-                    remove_ref = effect;
+                {
+                    effect.Active = false;
+                    remove_ref.Add(effect);
+                }
             }
 
             device.RenderState.AlphaBlendEnable = false;
             device.RenderState.PointSpriteEnable = false;
 
             // Removal waits until after the loop, because changing the list inside foreach throws
-            // InvalidOperationException. With no expiry, remove_ref is null and Remove returns
-            // false. Expiry leaves Active true; only StopEffect clears it.
-            particles.Remove(remove_ref);
+            // InvalidOperationException. Expiry clears Active, as StopEffect does.
+            particles.RemoveAll(remove_ref.Contains);
         }
 
         public XParticle(Texture2D ref_texture, Matrix continuous_animation, Matrix static_animation, int life)

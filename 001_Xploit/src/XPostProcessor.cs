@@ -159,7 +159,7 @@ namespace Xploit
             /*
              * SpriteBatch to draw only one texture on COMPLETE screen    
              */
-            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.SaveState);
 
             /*
              * Current PostProcess, passing texture and depthlightmap

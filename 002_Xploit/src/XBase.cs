@@ -76,7 +76,7 @@ namespace Xploit
                 {
                     currentModel.DrawModel(DrawTechnique.DepthIntensity);
                 }
-                XParticle.DrawParticles(gameTime);
+                XParticle.DrawParticles(new GameTime());
             XPostProcessor.StopDepthIntensityCapture();
             XPostProcessor.StartScreenCapture();
                 foreach (XModel currentModel in drawList)

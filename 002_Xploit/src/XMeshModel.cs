@@ -30,7 +30,7 @@ namespace Xploit
 
             foreach (ModelMesh mesh in model.Meshes)
             {
-                foreach (BasicEffect currentEffect in mesh.Effects)
+                foreach (ModelMeshPart currentMeshPart in mesh.MeshParts)
                     count+=1;
             }
 
@@ -38,15 +38,15 @@ namespace Xploit
                 NoTexture = true;
 
             textures = new Texture2D[count];
-            // Both counters restart at zero. Both walk the effects in the same order, so
+            // Both counters restart at zero. Both walk the parts in the same order, so
             // textures[j] pairs each cloned effect with the texture of the BasicEffect it
             // replaced.
             int j = count = 0;
 
             foreach (ModelMesh mesh in model.Meshes)
             {
-                foreach (BasicEffect currentEffect in mesh.Effects)
-                    textures[count++] = currentEffect.Texture;
+                foreach (ModelMeshPart currentMeshPart in mesh.MeshParts)
+                    textures[count++] = ((BasicEffect)currentMeshPart.Effect).Texture;
 
                 // Each part gets its own clone, so one model's parameters never overwrite another
                 // model's.
@@ -57,7 +57,7 @@ namespace Xploit
                 {
                     currentEffect.Parameters["xTexture"].SetValue(textures[j++]);
                     
-                    currentEffect.Parameters["xSolidBrown"].SetValue(NoTexture);
+                    currentEffect.Parameters["xSolidBrown"].SetValue(NoTexture || textures[j - 1] == null);
                     currentEffect.Parameters["xLightShapeTexture"].SetValue(light.Shape);
                 }
             }
@@ -66,7 +66,7 @@ namespace Xploit
         }
 
         /// <summary>
-        /// Reuses the stored world. Effects keep the values set last, so call this after the camera
+        /// Reuses each mesh's world. Effects keep the values set last, so call this after the camera
         /// or light moves.
         /// </summary>
         public void UpdateModel()
@@ -75,6 +75,7 @@ namespace Xploit
             {
                 foreach (Effect currentEffect in mesh.Effects)
                 {
+                    world = currentEffect.Parameters["xWorld"].GetValueMatrix();
                     currentEffect.Parameters["xWorldViewProjection"].SetValue((world) * (camera.viewProjection));
                     currentEffect.Parameters["xWorld"].SetValue(world);
                     currentEffect.Parameters["xShadowMap"].SetValue(light.ShadowMap);

@@ -19,7 +19,7 @@ namespace Xploit
         VertexPointSprite[] vPS;
         
         static List<XParticle> particles;
-        static XParticle remove_ref;
+        static List<XParticle> remove_ref = new List<XParticle>();
         
         /// <summary>
         /// Reads particleeffect, so the first use of XParticle must come after XBase.Initialize has
@@ -34,8 +34,8 @@ namespace Xploit
 
         /// <summary>
         /// Draws every started particle with additive blending (One/One). Each call adds the
-        /// frame's elapsed seconds to every particle's clock and advances its animation by one
-        /// step.
+        /// frame's elapsed seconds to every particle's clock and, when time passes, advances its
+        /// animation by one step.
         /// </summary>
         public static void DrawParticles(GameTime gameTime)
         {
@@ -59,25 +59,27 @@ namespace Xploit
                 // The translation is applied last, so both animations act around the sprite's own
                 // origin rather than the world origin.
                 ref_particle.world *= ref_particle.Position;
-                // Compounds each call. current_frame starts as c_animation, so after n calls it is
-                // c_animation raised to the power n+1.
-                ref_particle.current_frame *= ref_particle.c_animation;
+                // Compounds each call in which time passes. current_frame starts as c_animation, so
+                // after n such calls it is c_animation raised to the power n+1.
+                if (gameTime.ElapsedGameTime > TimeSpan.Zero)
+                    ref_particle.current_frame *= ref_particle.c_animation;
 
                 ref_particle.DrawParticle();
 
-                // A lifespan of -999 means the particle never expires. Only the last expired
-                // particle of a pass is held, so others that expired in the same pass are removed
-                // on later calls.
+                // A lifespan of -999 means the particle never expires. Every particle that expires
+                // in this pass is held and stops being active.
                 if (ref_particle.die_time >= ref_particle.lifespan && ref_particle.lifespan != -999.0f)
-                    remove_ref = ref_particle;
+                {
+                    ref_particle.Active = false;
+                    remove_ref.Add(ref_particle);
+                }
             }
             device.RenderState.AlphaBlendEnable = false;
             device.RenderState.PointSpriteEnable = false;
 
-            // Removal waits until after the loop because a List cannot change during foreach. If
-            // nothing expired this is Remove(null), which finds nothing.
-            particles.Remove(remove_ref);
-            remove_ref = null;
+            // Removal waits until after the loop because a List cannot change during foreach.
+            particles.RemoveAll(remove_ref.Contains);
+            remove_ref.Clear();
         }
         
         public bool IsActive

@@ -141,10 +141,10 @@ namespace Xploit
             XPostProcessor.StartDepthIntensityCapture();
             foreach (XModel model in drawList)
                 model.DrawModel(DrawTechnique.DepthIntensity);
-            // DrawParticles also advances each particle's timer and continuous animation. Because
-            // it is called in both the depth and final passes, particles advance twice per
-            // EndDraw.
-            XParticle.DrawParticles(gameTime);
+            // DrawParticles also advances each particle's timer and continuous animation. It is
+            // called in both the depth and final passes, and no time passes in the depth pass, so
+            // particles advance once per EndDraw.
+            XParticle.DrawParticles(new GameTime());
             XPostProcessor.StopDepthIntensityCapture();
 
             XPostProcessor.StartScreenCapture();

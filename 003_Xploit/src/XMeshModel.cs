@@ -35,21 +35,21 @@ namespace Xploit
             // The cast to BasicEffect needs the content pipeline's default effects. This counting,
             // and the texture reads below, must happen before the parts receive the scene shader.
             foreach (ModelMesh mesh in model.Meshes)
-                foreach (BasicEffect be in mesh.Effects)
+                foreach (ModelMeshPart part in mesh.MeshParts)
                     i++;
 
             if (i == 0)
                 NoTexture = true;
 
-            // One texture slot per effect, filled in mesh and effect order.
+            // One texture slot per part, filled in mesh and part order.
             textures = new Texture2D[i];
             i = 0;
             int j = 0;
 
             foreach (ModelMesh mesh in model.Meshes)
             {
-                foreach (BasicEffect be in mesh.Effects)
-                    textures[i++] = be.Texture;
+                foreach (ModelMeshPart part in mesh.MeshParts)
+                    textures[i++] = ((BasicEffect)part.Effect).Texture;
 
                 // Each part gets its own clone of the scene shader, so parameters set for this
                 // model do not change other models.
@@ -58,10 +58,10 @@ namespace Xploit
 
                 foreach (Effect effect in mesh.Effects)
                 {
-                    // j walks the texture slots in the same mesh and effect order used to fill
+                    // j walks the texture slots in the same mesh and part order used to fill
                     // them.
                     effect.Parameters["xTexture"].SetValue(textures[j++]);
-                    effect.Parameters["xSolidBrown"].SetValue(NoTexture);
+                    effect.Parameters["xSolidBrown"].SetValue(NoTexture || textures[j - 1] == null);
                     effect.Parameters["xLightShapeTexture"].SetValue(light.Shape);
                 }
             }
@@ -94,9 +94,8 @@ namespace Xploit
             {
                 foreach (Effect effect in mesh.Effects)
                 {
-                    // The world matrix combines the mesh's absolute bone transform with the given
-                    // matrix.
-                    world = modelTransforms[mesh.ParentBone.Index] * wMatrix;
+                    // DrawModel combines each mesh's absolute bone transform with this matrix.
+                    world = wMatrix;
                     effect.Parameters["xShadowMap"].SetValue(light.ShadowMap);
                     effect.Parameters["xLightPos"].SetValue(light.Position);
                     effect.Parameters["xLightPower"].SetValue(light.Power);

@@ -49,9 +49,10 @@ namespace Xploit
                         effect.Parameters["xBones"].SetValue(modelTransforms);
                     else
                     {
-                        effect.Parameters["xWorldViewProjection"].SetValue(world * camera.viewProjection);
-                        effect.Parameters["xWorld"].SetValue(world);
-                        effect.Parameters["xLightsWorldViewProjection"].SetValue(world * light.viewProjection);
+                        Matrix meshWorld = modelTransforms[mesh.ParentBone.Index] * world;
+                        effect.Parameters["xWorldViewProjection"].SetValue(meshWorld * camera.viewProjection);
+                        effect.Parameters["xWorld"].SetValue(meshWorld);
+                        effect.Parameters["xLightsWorldViewProjection"].SetValue(meshWorld * light.viewProjection);
                     }
                     // The technique is set on every effect before mesh.Draw, which renders each
                     // part with its effect's current technique.

@@ -25,7 +25,7 @@ namespace Xploit
         private VertexDeclaration vDec;
         private VertexPointSprite[] vPS;
         private static List<XParticle> particles;
-        private static XParticle remove_ref;
+        private static List<XParticle> remove_ref = new List<XParticle>();
 
         static XParticle()
         {
@@ -51,20 +51,24 @@ namespace Xploit
                 // accumulated continuous one. The result is then translated to Position.
                 xp.world = (xp.s_first) ? xp.s_animation * xp.current_frame : xp.current_frame * xp.s_animation;
                 xp.world *= xp.Position;
-                // The continuous animation compounds on every call. For example, a 1° rotation
-                // reaches 60° after 60 calls.
-                xp.current_frame *= xp.c_animation;
+                // The continuous animation compounds on every call in which time passes. For
+                // example, a 1° rotation reaches 60° after 60 such calls.
+                if (gameTime.ElapsedGameTime > TimeSpan.Zero)
+                    xp.current_frame *= xp.c_animation;
                 xp.DrawParticle();
                 // lifespan is counted in seconds of elapsed game time. A lifespan of -999 never
                 // expires.
                 if (xp.die_time >= xp.lifespan && xp.lifespan != -999 )
-                    remove_ref = xp;
+                {
+                    xp.Active = false;
+                    remove_ref.Add(xp);
+                }
             }
 
             device.RenderState.AlphaBlendEnable = false;
             device.RenderState.PointSpriteEnable = false;
-            particles.Remove(remove_ref);
-            remove_ref = null;
+            particles.RemoveAll(remove_ref.Contains);
+            remove_ref.Clear();
         }
 
         public bool IsActive

@@ -69,7 +69,7 @@ namespace Xploit
 
             // SpriteBlendMode.None makes the processed screen replace the back buffer rather than
             // blend with it.
-            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.SaveState);
             PostProcessShader.Parameters["xScreenTexture"].SetValue(capturedTexture);
             PostProcessShader.Parameters["xDITexture"].SetValue(depthlightMap);
             PostProcessShader.Begin();

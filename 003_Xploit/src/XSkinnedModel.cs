@@ -45,9 +45,9 @@ namespace Xploit
             model = X.Content.Load<Model>(asset);
             foreach (ModelMesh mesh in model.Meshes)
             {
-                // First pass only counts effects so the texture array can be sized; with no
-                // effects the model is drawn solid brown.
-                foreach (BasicEffect basiceffect in mesh.Effects)
+                // First pass only counts parts so the texture array can be sized; with no
+                // parts the model is drawn solid brown.
+                foreach (ModelMeshPart meshpart in mesh.MeshParts)
                 {
                     i++;
                 }
@@ -64,11 +64,11 @@ namespace Xploit
 
             foreach (ModelMesh mesh in model.Meshes)
             {
-                foreach (BasicEffect basiceffect in mesh.Effects)
+                foreach (ModelMeshPart meshpart in mesh.MeshParts)
                 {
                     // Textures must be read from the BasicEffects before the mesh parts are given
                     // the engine effect below, which replaces them.
-                    textures[j++] = basiceffect.Texture;
+                    textures[j++] = ((BasicEffect)meshpart.Effect).Texture;
                 }
 
                 foreach (ModelMeshPart meshpart in mesh.MeshParts)
@@ -81,7 +81,7 @@ namespace Xploit
                 foreach (Effect effect in mesh.Effects)
                 {
                     effect.Parameters["xTexture"].SetValue(textures[i++]);
-                    effect.Parameters["xSolidBrown"].SetValue(NoTexture);
+                    effect.Parameters["xSolidBrown"].SetValue(NoTexture || textures[i - 1] == null);
                     effect.Parameters["xLightShapeTexture"].SetValue(X.light.Shape);
                 }
             }

@@ -39,7 +39,7 @@ namespace Xploit.Tests
         private readonly TestGame game = TestGame.Instance;
 
         [Fact]
-        public void UpdateModelSetsEachMeshsBoneTimesWorldAndTheCameraOnItsOwnCloneOfTheSceneShader()
+        public void UpdateModelSetsEachMeshsBoneTimesWorldAndTheCameraOnEachPartsOwnCloneWithItsTexture()
         {
             Model model = game.Content.Load<Model>("twomesh");
             Matrix[] bones = new Matrix[model.Bones.Count];
@@ -49,27 +49,30 @@ namespace Xploit.Tests
             game.Model.UpdateModel(world);
 
             foreach (ModelMesh mesh in model.Meshes)
-            {
-                EffectParameterCollection parameters = mesh.Effects.Single().Parameters;
-                Assert.Equal(bones[mesh.ParentBone.Index] * world, parameters["xWorld"].GetValueMatrix());
-                Assert.Equal(bones[mesh.ParentBone.Index] * world * parameters["xViewProjection"].GetValueMatrix(),
-                             parameters["xWorldViewProjection"].GetValueMatrix());
-                Assert.Same(game.Content.Load<Texture2D>("light"), parameters["xLightShapeTexture"].GetValueTexture2D());
-            }
+                foreach (EffectParameterCollection parameters in mesh.Effects.Select(effect => effect.Parameters))
+                {
+                    Assert.Equal(bones[mesh.ParentBone.Index] * world, parameters["xWorld"].GetValueMatrix());
+                    Assert.Equal(bones[mesh.ParentBone.Index] * world * parameters["xViewProjection"].GetValueMatrix(),
+                                 parameters["xWorldViewProjection"].GetValueMatrix());
+                    Assert.Same(game.Content.Load<Texture2D>("light"), parameters["xLightShapeTexture"].GetValueTexture2D());
+                }
             Effect[] effects = game.Effects("twomesh").ToArray();
+            Texture2D checker = game.Content.Load<Texture2D>("checker");
             Assert.NotSame(effects[0], effects[1]);
             Assert.NotSame(game.Content.Load<Effect>("XSceneShader"), effects[0]);
-            Assert.Same(game.Content.Load<Texture2D>("checker"), effects[0].Parameters["xTexture"].GetValueTexture2D());
-            Assert.Null(effects[1].Parameters["xTexture"].GetValueTexture2D());
+            Assert.Equal(new[] { checker, checker, null }, effects.Select(effect => effect.Parameters["xTexture"].GetValueTexture2D()));
+            Assert.Equal(new[] { false, false, true }, effects.Select(effect => effect.Parameters["xSolidBrown"].GetValueBoolean()));
         }
 
         [Fact]
-        public void UpdateCameraAndUpdateLightReachEveryModelMadeSoFar()
+        public void UpdateCameraAndUpdateLightReachEveryModelMadeSoFarAtEachMeshsWorld()
         {
             new XModel("box");
             Vector3 eye = new Vector3(1, 7, 9), lamp = new Vector3(-4, 6, 2);
             XCamera camera = new XCamera(game.GraphicsDevice);
             camera.UpdateCamera(eye, Vector3.Zero);
+            Matrix world = Matrix.CreateTranslation(new Vector3(3, 0, 0));
+            game.Model.UpdateModel(world);
 
             Effect[] effects = game.Effects("twomesh").Concat(game.Effects("box")).ToArray();
 
@@ -79,6 +82,7 @@ namespace Xploit.Tests
                 Assert.Equal(camera.viewProjection, effect.Parameters["xViewProjection"].GetValueMatrix());
                 Assert.Equal(eye, effect.Parameters["xCameraPos"].GetValueVector3());
             });
+            Assert.Equal(world * camera.viewProjection, effects[0].Parameters["xWorldViewProjection"].GetValueMatrix());
 
             XBase.UpdateLight(lamp, Vector3.Zero, 3, 0.5f);
             Assert.All(effects, effect =>
@@ -105,10 +109,14 @@ namespace Xploit.Tests
         }
 
         [Fact]
-        public void AParticleIsDroppedOnceItsLifeIsReachedAndOneOfLifeMinus999StaysUntilStopped()
+        public void AParticleAdvancesOnceAFrameIsDroppedOnceItsLifeIsReachedAndOneOfLifeMinus999StaysUntilStopped()
         {
-            XParticle brief = new XParticle("spark", Matrix.Identity, Matrix.Identity, 1);
+            EffectParameter world = game.Content.Load<Effect>("XParticleShader").Parameters["xWorld"];
+            XParticle brief = new XParticle("spark", Matrix.CreateTranslation(new Vector3(1, 0, 0)), Matrix.Identity, 1);
             brief.StartEffect(new Vector3(1, 2, 3), 4);
+            XBase.BeginDraw();
+            XBase.EndDraw(TestGame.Elapsed(0.5));
+            Assert.Equal(Matrix.CreateTranslation(new Vector3(2, 2, 3)), world.GetValueMatrix());
             XBase.BeginDraw();
             XBase.EndDraw(TestGame.Elapsed(0.5));
             Assert.Equal(NotDrawn, DrawParticles(0));

@@ -34,7 +34,7 @@ namespace Xploit.Tests
         private readonly XMeshModel model = (XMeshModel)TestGame.Instance.Model;
 
         [Fact]
-        public void UpdateModelWithAWorldSetsEachMeshsBoneTimesWorld()
+        public void UpdateModelWithAWorldSetsEachMeshsBoneTimesWorldOnPartsThatKeepTheirTextures()
         {
             Model loaded = game.Content.Load<Model>("twomesh");
             Matrix[] bones = new Matrix[loaded.Bones.Count];
@@ -44,12 +44,15 @@ namespace Xploit.Tests
             model.UpdateModel(world);
 
             foreach (ModelMesh mesh in loaded.Meshes)
-            {
-                EffectParameterCollection parameters = mesh.Effects.Single().Parameters;
-                Assert.Equal(bones[mesh.ParentBone.Index] * world, parameters["xWorld"].GetValueMatrix());
-                Assert.Equal(parameters["xWorld"].GetValueMatrix() * parameters["xViewProjection"].GetValueMatrix(),
-                             parameters["xWorldViewProjection"].GetValueMatrix());
-            }
+                foreach (EffectParameterCollection parameters in mesh.Effects.Select(effect => effect.Parameters))
+                {
+                    Assert.Equal(bones[mesh.ParentBone.Index] * world, parameters["xWorld"].GetValueMatrix());
+                    Assert.Equal(parameters["xWorld"].GetValueMatrix() * parameters["xViewProjection"].GetValueMatrix(),
+                                 parameters["xWorldViewProjection"].GetValueMatrix());
+                }
+            Texture2D checker = game.Content.Load<Texture2D>("checker");
+            Assert.Equal(new[] { checker, checker, null }, game.Effects("twomesh").Select(effect => effect.Parameters["xTexture"].GetValueTexture2D()));
+            Assert.Equal(new[] { false, false, true }, game.Effects("twomesh").Select(effect => effect.Parameters["xSolidBrown"].GetValueBoolean()));
         }
 
         [Fact]
@@ -59,7 +62,7 @@ namespace Xploit.Tests
             float aspect = game.GraphicsDevice.Viewport.AspectRatio;
             Matrix view = Matrix.CreateLookAt(eye, Vector3.Zero, Vector3.UnitY) * Matrix.CreatePerspectiveFieldOfView(1.2f, aspect, 0.5f, 80);
             Matrix lightView = Matrix.CreateLookAt(lamp, Vector3.Zero, Vector3.UnitY) * Matrix.CreatePerspectiveFieldOfView(0.7f, aspect, 2, 40);
-            model.UpdateModel();
+            model.UpdateModel(Matrix.Identity);
             Matrix before = game.Effects("twomesh")[0].Parameters["xViewProjection"].GetValueMatrix();
 
             XBase.UpdateCamera(eye, Vector3.Zero, 1.2f, 0.5f, 80);
@@ -77,6 +80,7 @@ namespace Xploit.Tests
                 Assert.Equal(0.25f, effect.Parameters["xAmbient"].GetValueSingle());
                 Assert.Equal(eye, effect.Parameters["xCameraPos"].GetValueVector3());
             });
+            Assert.Equal(Matrix.Identity, game.Effects("twomesh")[0].Parameters["xWorld"].GetValueMatrix());
         }
     }
 
@@ -85,7 +89,7 @@ namespace Xploit.Tests
         private readonly TestGame game = TestGame.Instance;
 
         [Fact]
-        public void AParticleIsDrawnInItsStaticFirstOrderUntilItsLifeIsReachedOrItIsStopped()
+        public void AParticleIsDrawnInItsStaticFirstOrderAdvancingOnceAFrameUntilItsLifeIsReachedOrItIsStopped()
         {
             Matrix spin = Matrix.CreateRotationZ(0.5f), stretch = Matrix.CreateScale(2, 1, 1);
             Matrix place = Matrix.CreateTranslation(new Vector3(1, 2, 3)), notDrawn = Matrix.CreateScale(0, 0, 0);
@@ -94,10 +98,12 @@ namespace Xploit.Tests
             lasting.StartEffect(new Vector3(1, 2, 3), spin, stretch, false, 4);
             brief.StartEffect(new Vector3(1, 2, 3), spin, stretch, true, 4);
 
-            XParticle.DrawParticles(TestGame.Elapsed(1));
+            XBase.BeginDraw();
+            XBase.EndDraw(TestGame.Elapsed(0.5));
             Assert.Equal(stretch * spin * place, world.GetValueMatrix());
-            XParticle.DrawParticles(TestGame.Elapsed(1000));
-            Assert.Equal(spin * spin * stretch * place, world.GetValueMatrix());
+            XParticle.DrawParticles(TestGame.Elapsed(0.5));
+            Assert.Equal(stretch * spin * spin * place, world.GetValueMatrix());
+            Assert.False(brief.IsActive);
             XParticle.DrawParticles(TestGame.Elapsed(0));
             Assert.Equal(spin * spin * spin * stretch * place, world.GetValueMatrix());
             Assert.True(lasting.IsActive);

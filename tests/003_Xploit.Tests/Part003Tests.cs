@@ -67,7 +67,8 @@ namespace Xploit.Tests
 
             TestGame.DrawFrame(0, shared);
             EffectParameterCollection parameters = game.Effects("twomesh").Last().Parameters;
-            Assert.Equal(lastBone * right, parameters["xWorld"].GetValueMatrix());
+            foreach (ModelMesh mesh in model.Meshes)
+                Assert.All(mesh.Effects, effect => Assert.Equal(bones[mesh.ParentBone.Index] * right, effect.Parameters["xWorld"].GetValueMatrix()));
             Assert.Equal(lastBone * right * camera.viewProjection, parameters["xWorldViewProjection"].GetValueMatrix());
             Assert.Equal(lastBone * right * light.viewProjection, parameters["xLightsWorldViewProjection"].GetValueMatrix());
             Assert.Equal(lamp, parameters["xLightPos"].GetValueVector3());
@@ -84,15 +85,18 @@ namespace Xploit.Tests
         private readonly TestGame game = TestGame.Instance;
 
         [Fact]
-        public void AParticleIsDrawnUntilItsLifeIsReachedOrItIsStopped()
+        public void AParticleAdvancesOnceAFrameAndIsDrawnUntilItsLifeIsReachedOrItIsStopped()
         {
             EffectParameter world = game.Content.Load<Effect>("XParticleShader").Parameters["xWorld"];
             XParticle brief = new XParticle("spark", 1), lasting = new XParticle("spark", -999);
             lasting.StartEffect(new Vector3(2, 0, 0), Matrix.Identity, Matrix.Identity, false, 4);
-            brief.StartEffect(new Vector3(1, 0, 0), Matrix.Identity, Matrix.Identity, true, 4);
-            XParticle.DrawParticles(TestGame.Elapsed(1));
+            brief.StartEffect(new Vector3(1, 0, 0), Matrix.CreateTranslation(new Vector3(0, 1, 0)), Matrix.Identity, true, 4);
+            TestGame.DrawFrame(0.5);
+            Assert.Equal(Matrix.CreateTranslation(new Vector3(1, 1, 0)), world.GetValueMatrix());
+            Assert.True(brief.IsActive);
 
-            XParticle.DrawParticles(TestGame.Elapsed(1000));
+            TestGame.DrawFrame(0.5);
+            Assert.False(brief.IsActive);
             world.SetValue(Matrix.Identity);
             XParticle.DrawParticles(TestGame.Elapsed(0));
             Assert.Equal(Matrix.CreateTranslation(new Vector3(2, 0, 0)), world.GetValueMatrix());
@@ -153,6 +157,17 @@ namespace Xploit.Tests
             skinned.StartAnimation(data.AnimationClips["Stretch"]);
             skinned.UpdateModel(TestGame.Elapsed(0), World);
             Assert.Equal(World, BonesDrawn()[2]);
+        }
+
+        [Fact]
+        public void EachPartOfAMeshOrSkinnedModelTakesItsOwnTextureOrIsDrawnSolidWithoutOne()
+        {
+            Texture2D checker = game.Content.Load<Texture2D>("checker");
+            foreach (string asset in new[] { "twomesh", "skinned" })
+            {
+                Assert.Equal(new[] { checker, checker, null }, game.Effects(asset).Select(effect => effect.Parameters["xTexture"].GetValueTexture2D()));
+                Assert.Equal(new[] { false, false, true }, game.Effects(asset).Select(effect => effect.Parameters["xSolidBrown"].GetValueBoolean()));
+            }
         }
 
         [Fact]
