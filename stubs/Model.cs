@@ -1,5 +1,6 @@
 // Stand-in for XNA Framework 3.1: models. Bones come parents first; a mesh's Effects are always
-// its parts' current effects, each once, and Draw runs each of them through its current technique's passes.
+// its parts' current effects, each once, and Draw runs each part's effect through its current
+// technique's passes.
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
